@@ -46,12 +46,14 @@ namespace TELTATRO.CatapultTocLocatorKit
 			Editor re = mEditor.RootEditor;
 			UrlList toc_urls = mProject.CollectTocs();
 			UrlList urls = new UrlList();
+			UrlList open_urls = new UrlList();
 			foreach(Url url in toc_urls) {
 				Editor ed = re.FindContainedEditor(url);
 				// Editors opened as raw text or xml are skipped here; their files can still match
 				// in the second pass, which loads them from disk.
 				if(ed != null && !ed.Opens("text") && !ed.Opens("xml")) {
 					if(ed is ILinkContainer) {
+						open_urls.Add(url);
 						string s = (ed as ILinkContainer).GetSelectionForLink(mUrl);
 						if(s != null) {
 							// The Tag carries the selection string that points at the link; the
@@ -64,9 +66,9 @@ namespace TELTATRO.CatapultTocLocatorKit
 			}
 			// try toc files that are not open in the project
 			foreach(Url url in toc_urls) {
-				// Only closed files need loading here; a contents file already matched through its
-				// open editor is skipped so it is not added twice.
-				if(urls.IndexOf(url) < 0) {
+				// Only closed files need loading here; a contents file already searched through its
+				// open editor is skipped, so it is neither added twice nor matched from disk.
+				if(open_urls.IndexOf(url) < 0) {
 					CatapultTocFile tocf  = mProject.TryLoadToc(url);
 					// A file that fails to parse is ignored rather than reported, so a broken
 					// contents file only means one match fewer.

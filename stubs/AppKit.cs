@@ -92,7 +92,7 @@ namespace TELTATRO.AppKit
 		
 		public string GetSelectionForLink(IUrl url)
 		{
-			return mToc == null ? null : mToc.GetSelectionForLink(url);
+			return mToc == null || mToc.XmlLoadException != null ? null : mToc.GetSelectionForLink(url);
 		}
 	}
 	

@@ -67,12 +67,12 @@ namespace TELTATRO.CatapultProjectKit
 		
 		/// <summary>
 		/// The positions, from the root down, of the first entry linking to url, such as "0/2";
-		/// null when no entry does.
+		/// null when no entry does. Not for a TOC that failed to load.
 		/// </summary>
 		public string GetSelectionForLink(IUrl url)
 		{
 			if(mDocument == null) {
-				return null;
+				throw new InvalidOperationException("the TOC failed to load", mXmlLoadException);
 			}
 			string path = Path.GetFullPath(url.ToString());
 			XElement entry = mDocument.Root.Descendants().FirstOrDefault(x =>
